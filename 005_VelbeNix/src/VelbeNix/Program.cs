@@ -13,7 +13,8 @@ namespace VelbeNix
         {
             get
             {
-                return default(string);
+                object[] attributes = System.Reflection.Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(System.Reflection.AssemblyProductAttribute), false);
+                return attributes.Length == 0 ? "" : ((System.Reflection.AssemblyProductAttribute)attributes[0]).Product;
             }
         }
         [STAThread]
@@ -46,10 +47,26 @@ namespace VelbeNix
         }
         private static void GlobalMutex()
         {
+            bool createdNew;
+            m_Mutex = new System.Threading.Mutex(true, "Global\\" + AssemblyProduct, out createdNew);
+            // 只有第一个实例显示托盘图标和启动窗体；再次启动时m_StartForm为空，Main随即退出
+            if (createdNew)
+            {
+                InitTaskBar();
+                m_StartForm = new FrmStart();
+            }
+            else
+            {
+                _log.Info("程序已在运行");
+            }
         }
         private static System.Threading.Mutex m_Mutex = default(System.Threading.Mutex);
         private static void InitTaskBar()
         {
+            m_NotifyIcon = new System.Windows.Forms.NotifyIcon();
+            m_NotifyIcon.Icon = Resources.Prt;
+            m_NotifyIcon.Text = AssemblyProduct;
+            m_NotifyIcon.Visible = true;
         }
     }
 }

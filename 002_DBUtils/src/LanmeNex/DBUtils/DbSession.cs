@@ -155,6 +155,10 @@ namespace LanmeNex.DBUtils
         /// </summary>
         public TransactionScope BeginTransactionScope()
         {
+            // The scope is created before the connection is opened, so the connection opens
+            // inside the scope and is enlisted in its transaction.
+            _sessionTransactionScope = new TransactionScope(TransactionScopeOption.Required);
+
             // Unlike BeginTrans, the connection string is set and Open is called on every call,
             // even when the connection already exists.
             if (_connection == null)
@@ -165,10 +169,6 @@ namespace LanmeNex.DBUtils
             _connection.ConnectionString = _connectionString;
             _connection.Open();
 
-            // The scope is created after the connection is opened, so the connection was not
-            // opened inside this scope.
-            _sessionTransactionScope = new TransactionScope(TransactionScopeOption.Required);
-
             return _sessionTransactionScope;
         }
 
@@ -178,6 +178,10 @@ namespace LanmeNex.DBUtils
         /// <param name="scopeOption">事务范围选项</param>
         public TransactionScope BeginTransactionScope(TransactionScopeOption scopeOption)
         {
+            // The stored scope is replaced on each call; the caller owns the returned scope and
+            // decides when to complete and dispose it.
+            _sessionTransactionScope = new TransactionScope(scopeOption);
+
             // The connection string is reassigned and Open is called on each call, whether or not
             // the connection is new.
             if (_connection == null)
@@ -187,10 +191,6 @@ namespace LanmeNex.DBUtils
 
             _connection.ConnectionString = _connectionString;
             _connection.Open();
-
-            // The stored scope is replaced on each call; the caller owns the returned scope and
-            // decides when to complete and dispose it.
-            _sessionTransactionScope = new TransactionScope(scopeOption);
 
             return _sessionTransactionScope;
         }
@@ -202,6 +202,10 @@ namespace LanmeNex.DBUtils
         /// <param name="timeout">事务范围超时时间起始</param>
         public TransactionScope BeginTransactionScope(TransactionScopeOption scopeOption, TimeSpan timeout)
         {
+            // The timeout is passed straight to TransactionScope, so when it elapses the ambient
+            // transaction is aborted.
+            _sessionTransactionScope = new TransactionScope(scopeOption, timeout);
+
             // Same open sequence as the other scope overloads, with a caller-given timeout added.
             if (_connection == null)
             {
@@ -210,10 +214,6 @@ namespace LanmeNex.DBUtils
 
             _connection.ConnectionString = _connectionString;
             _connection.Open();
-
-            // The timeout is passed straight to TransactionScope, so when it elapses the ambient
-            // transaction is aborted.
-            _sessionTransactionScope = new TransactionScope(scopeOption, timeout);
 
             return _sessionTransactionScope;
         }
@@ -409,13 +409,13 @@ namespace LanmeNex.DBUtils
                     {
                         DataTable dataTable = new DataTable("Table" + index);
                         // DataTable.Load moves the reader to the next result on its own and closes
-                        // it after the last one, so the loop checks IsClosed before it calls
-                        // NextResult.
+                        // it after the last one, so the loop only checks IsClosed; calling
+                        // NextResult here as well would skip every second result.
                         dataTable.Load(reader);
                         dataSet.Tables.Add(dataTable);
                         index++;
                     }
-                    while (!reader.IsClosed && reader.NextResult());
+                    while (!reader.IsClosed);
                     reader.Close();
                 }
             }, strSql, CommandType.Text, parameters);
@@ -446,7 +446,7 @@ namespace LanmeNex.DBUtils
                         dataSet.Tables.Add(dataTable);
                         index++;
                     }
-                    while (!reader.IsClosed && reader.NextResult());
+                    while (!reader.IsClosed);
                     reader.Close();
                 }
             }, strSql, commandType, parameters);
@@ -464,6 +464,40 @@ namespace LanmeNex.DBUtils
             if (_connection != null && _connection.State == ConnectionState.Open)
                 _connection.Close();
         }
+        #endregion
+
+        #region private methods
+
+        /// <summary>
+        /// 打开连接(未打开时)，构建命令，并将命令与当前事务交给action执行
+        /// </summary>
+        private void ExecuteSql(Action<DbCommand, DbTransaction> action, string strSql, CommandType commandType, DbParameter[] parameters)
+        {
+            if (_connection == null)
+            {
+                _connection = _providerFactory.CreateConnection();
+                _connection.ConnectionString = _connectionString;
+            }
+
+            // ExecuteDataTable and ExecuteDataSet close the connection through CloseConnection,
+            // so it is opened again here when needed.
+            if (_connection.State != ConnectionState.Open)
+            {
+                _connection.Open();
+            }
+
+            DbCommand sqlCommand = _connection.CreateCommand();
+            sqlCommand.CommandText = strSql;
+            sqlCommand.CommandType = commandType;
+            if (parameters != null)
+            {
+                sqlCommand.Parameters.AddRange(parameters);
+            }
+
+            // A committed or rolled-back transaction has no connection any more and is not handed on.
+            action(sqlCommand, _sessionTransaction != null && _sessionTransaction.Connection != null ? _sessionTransaction : null);
+        }
+
         #endregion
 
         #region IDisposable 成员

@@ -106,10 +106,10 @@ namespace LanmeNex.PrtServer
                     TimeSpan ts = stopWatch.Elapsed;
                     Log.Debug("方法耗时：" + ts.TotalMilliseconds + "毫秒");
 
-                    // Writes the registry value only when the flag read at start was 0.
+                    // Writes the first-run-done mark only when the flag read at start was 0.
                     if (uploadFlag == 0)
                     {
-                        RegisterHelper.SetValue(Microsoft.Win32.Registry.LocalMachine, uinvConst.RegStatics, "prtclient", "0");
+                        RegisterHelper.SetValue(Microsoft.Win32.Registry.LocalMachine, uinvConst.RegStatics, "prtclient", "1");
                     }
                 }
                 catch (Exception ex)

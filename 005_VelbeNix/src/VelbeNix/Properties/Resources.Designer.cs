@@ -18,7 +18,11 @@ namespace VelbeNix.Properties
         {
             get
             {
-                return default(System.Resources.ResourceManager);
+                if (object.ReferenceEquals(resourceMan, null))
+                {
+                    resourceMan = new System.Resources.ResourceManager("VelbeNix.Properties.Resources", typeof(Resources).Assembly);
+                }
+                return resourceMan;
             }
         }
         [EditorBrowsable(EditorBrowsableState.Advanced)]
@@ -26,17 +30,18 @@ namespace VelbeNix.Properties
         {
             get
             {
-                return default(System.Globalization.CultureInfo);
+                return resourceCulture;
             }
             set
             {
+                resourceCulture = value;
             }
         }
         internal static System.Drawing.Icon Prt
         {
             get
             {
-                return default(System.Drawing.Icon);
+                return (System.Drawing.Icon)ResourceManager.GetObject("Prt", resourceCulture);
             }
         }
         private static System.Resources.ResourceManager resourceMan;

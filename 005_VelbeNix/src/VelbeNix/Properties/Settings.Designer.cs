@@ -11,7 +11,7 @@ namespace VelbeNix.Properties
         {
             get
             {
-                return default(Settings);
+                return defaultInstance;
             }
         }
         static Settings()

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Win32;
 
-namespace LanmeNex.UpdateServer.Registry
+namespace LanmeNex.Core.Registry
 {
     public static class RegisterHelper
     {

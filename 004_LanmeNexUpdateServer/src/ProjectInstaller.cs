@@ -1,0 +1,26 @@
+using System.ComponentModel;
+using System.Configuration.Install;
+using System.ServiceProcess;
+
+namespace LanmeNex.UpdateServer
+{
+    /// <summary>
+    /// 服务安装程序：Install.exe 从这里读取服务名 LanmeNexUpdateServer
+    /// </summary>
+    [RunInstaller(true)]
+    public class ProjectInstaller : Installer
+    {
+        private ServiceProcessInstaller serviceProcessInstaller;
+        private ServiceInstaller serviceInstaller;
+
+        public ProjectInstaller()
+        {
+            serviceProcessInstaller = new ServiceProcessInstaller();
+            serviceProcessInstaller.Account = ServiceAccount.LocalSystem;
+            serviceInstaller = new ServiceInstaller();
+            serviceInstaller.ServiceName = "LanmeNexUpdateServer";
+            serviceInstaller.StartType = ServiceStartMode.Automatic;
+            Installers.AddRange(new Installer[] { serviceProcessInstaller, serviceInstaller });
+        }
+    }
+}
