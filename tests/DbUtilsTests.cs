@@ -59,6 +59,8 @@ namespace LanmeNex.Tests
         [Test]
         public void BeginTransCommitsOrRollsBack()
         {
+            // 已关闭的连接由BeginTrans重新打开
+            session.Close();
             DbTransaction transaction = session.BeginTrans();
             session.ExectuteNonQuery("INSERT INTO dbutils_test VALUES (1, 'commit')");
             transaction.Commit();
@@ -80,7 +82,7 @@ namespace LanmeNex.Tests
                 session.ExectuteNonQuery("INSERT INTO dbutils_test VALUES (1, 'complete')");
                 scope.Complete();
             }
-            session.Close();
+            // 仍打开的连接登记到新的事务范围
             using (session.BeginTransactionScope())
             {
                 session.ExectuteNonQuery("INSERT INTO dbutils_test VALUES (2, 'dispose')");
@@ -88,6 +90,28 @@ namespace LanmeNex.Tests
             session.Close();
 
             Assert.AreEqual(1L, Count());
+        }
+
+        [Test]
+        public void NullParameterValuesAreStoredAsNull()
+        {
+            DbParameter[] names = { factory.PrepareDbParameter<string>("name", null), factory.PrepareDbParameter<string>("name", ParameterDirection.Input, null),
+                factory.PrepareDbParameter("name", null), factory.PrepareDbParameter("name", ParameterDirection.Input, null) };
+            for (int i = 0; i < names.Length; i++)
+            {
+                session.ExectuteNonQuery("INSERT INTO dbutils_test VALUES (@id, @name)", factory.PrepareDbParameter("id", i), names[i]);
+            }
+
+            Assert.AreEqual(4L, session.ExecuteScalar("SELECT count(*) FROM dbutils_test WHERE name IS NULL"));
+        }
+
+        [Test]
+        public void OpenSessionWithAnotherConnectionStringUsesIt()
+        {
+            using (DbSession other = factory.OpenSession(factory.ConnectionString + ";Application Name=LanmeNex.Tests"))
+            {
+                Assert.AreEqual("LanmeNex.Tests", other.ExecuteScalar("SELECT current_setting('application_name')"));
+            }
         }
     }
 }

@@ -78,13 +78,15 @@ namespace LanmeNex.Core.Registry
             // Each backslash-separated segment is opened for writing, or created when absent, so a
             // path such as "A\B" builds both levels.
             string[] strTrees = strTree.Split('\\');
+            RegistryKey keyRoot = key;
 
             foreach (string str in strTrees)
             {
+                RegistryKey keyParent = key;
                 RegistryKey keyTemp = key.OpenSubKey(str, true);
                 if (keyTemp == null)
                 {
-                    keyTemp = key.CreateSubKey(str);
+                    key.CreateSubKey(str).Close();
                     key = key.OpenSubKey(str, true);
                 }
 
@@ -92,10 +94,13 @@ namespace LanmeNex.Core.Registry
                 {
                     key = keyTemp; keyTemp = null;
                 }
+
+                // Each intermediate key is closed once its child is open; the caller's root key stays open.
+                if (keyParent != keyRoot) keyParent.Close();
             }
 
             key.SetValue(strName, objValue);
-            // Closes only the last key opened; the caller's root key is replaced during the walk.
+            // Closes the last key opened; the caller's root key is not closed.
             key.Close();
         
         

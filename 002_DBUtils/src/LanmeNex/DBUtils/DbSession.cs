@@ -115,12 +115,15 @@ namespace LanmeNex.DBUtils
         /// </summary>
         public DbTransaction BeginTrans()
         {
-            // The connection is created and opened only on first use; later calls reuse the same
-            // open connection and start a new transaction on it.
+            // The connection is created on first use and opened when it is not open (Close and the
+            // DataTable queries close it); later calls reuse it and start a new transaction on it.
             if (_connection == null)
             {
                 _connection = _providerFactory.CreateConnection();
                 _connection.ConnectionString = _connectionString;
+            }
+            if (_connection.State != ConnectionState.Open)
+            {
                 _connection.Open();
             }
 
@@ -142,6 +145,9 @@ namespace LanmeNex.DBUtils
             {
                 _connection = _providerFactory.CreateConnection();
                 _connection.ConnectionString = _connectionString;
+            }
+            if (_connection.State != ConnectionState.Open)
+            {
                 _connection.Open();
             }
 
@@ -159,15 +165,22 @@ namespace LanmeNex.DBUtils
             // inside the scope and is enlisted in its transaction.
             _sessionTransactionScope = new TransactionScope(TransactionScopeOption.Required);
 
-            // Unlike BeginTrans, the connection string is set and Open is called on every call,
-            // even when the connection already exists.
+            // A closed connection is opened inside the scope; one that is already open (after
+            // BeginTrans or an earlier scope) is enlisted in the scope's transaction instead.
             if (_connection == null)
             {
                 _connection = _providerFactory.CreateConnection();
             }
 
-            _connection.ConnectionString = _connectionString;
-            _connection.Open();
+            if (_connection.State == ConnectionState.Open)
+            {
+                _connection.EnlistTransaction(Transaction.Current);
+            }
+            else
+            {
+                _connection.ConnectionString = _connectionString;
+                _connection.Open();
+            }
 
             return _sessionTransactionScope;
         }
@@ -182,15 +195,21 @@ namespace LanmeNex.DBUtils
             // decides when to complete and dispose it.
             _sessionTransactionScope = new TransactionScope(scopeOption);
 
-            // The connection string is reassigned and Open is called on each call, whether or not
-            // the connection is new.
+            // As in the parameterless overload: opened inside the scope, or enlisted when already open.
             if (_connection == null)
             {
                 _connection = _providerFactory.CreateConnection();
             }
 
-            _connection.ConnectionString = _connectionString;
-            _connection.Open();
+            if (_connection.State == ConnectionState.Open)
+            {
+                _connection.EnlistTransaction(Transaction.Current);
+            }
+            else
+            {
+                _connection.ConnectionString = _connectionString;
+                _connection.Open();
+            }
 
             return _sessionTransactionScope;
         }
@@ -212,8 +231,15 @@ namespace LanmeNex.DBUtils
                 _connection = _providerFactory.CreateConnection();
             }
 
-            _connection.ConnectionString = _connectionString;
-            _connection.Open();
+            if (_connection.State == ConnectionState.Open)
+            {
+                _connection.EnlistTransaction(Transaction.Current);
+            }
+            else
+            {
+                _connection.ConnectionString = _connectionString;
+                _connection.Open();
+            }
 
             return _sessionTransactionScope;
         }

@@ -127,9 +127,9 @@ namespace LanmeNex.DBUtils
         /// <param name="strConn">连接字符串</param>
         public DbSession OpenSession(string strConn)
         {
-            // The connection string is applied only when no session exists; since both
-            // constructors create one, the argument is ignored once a session exists.
-            if (this._currentSession == null)
+            // A new session is made when none exists or the connection string differs from the
+            // current one; the earlier session stays with its callers.
+            if (this._currentSession == null || this._strConnection != strConn)
             {
                 this._strConnection = strConn;
                 this._currentSession = new DbSession(this);
@@ -148,9 +148,9 @@ namespace LanmeNex.DBUtils
             // DbType follows the declared T, not the runtime type, so a null value of a reference
             // type still receives a type.
             dbParameter.DbType = ConvertFromSystemType(typeof(T));
-            // The string type takes Convert.ToString; any other type calls value.GetType(), which
-            // throws for a null value.
-            dbParameter.Value = dbParameter.DbType == DbType.String ? Convert.ToString(value) : System.Convert.ChangeType(value, value.GetType());
+            // A null value is sent as DBNull; otherwise the string type takes Convert.ToString and
+            // any other type is converted to its runtime type.
+            dbParameter.Value = value == null ? (object)DBNull.Value : dbParameter.DbType == DbType.String ? Convert.ToString(value) : System.Convert.ChangeType(value, value.GetType());
 
             return dbParameter;
         }
@@ -164,7 +164,7 @@ namespace LanmeNex.DBUtils
             dbParameter.Direction = parameterDirection;
             dbParameter.ParameterName = name;
             dbParameter.DbType = ConvertFromSystemType(typeof(T));
-            dbParameter.Value = dbParameter.DbType == DbType.String ? Convert.ToString(value) : System.Convert.ChangeType(value, value.GetType());
+            dbParameter.Value = value == null ? (object)DBNull.Value : dbParameter.DbType == DbType.String ? Convert.ToString(value) : System.Convert.ChangeType(value, value.GetType());
 
             return dbParameter;
         }
@@ -176,14 +176,14 @@ namespace LanmeNex.DBUtils
         {
             DbParameter dbParameter = _dbProviderFactory.CreateParameter();
             dbParameter.ParameterName = name;
-            // The type is taken from the runtime value, so a null value throws here.
-            dbParameter.DbType = ConvertFromSystemType(value.GetType());
+            // The type is taken from the runtime value; a null value has no type and maps to Int32.
+            dbParameter.DbType = ConvertFromSystemType(value == null ? null : value.GetType());
 
             //存储过程中的输出参数
             if ((dbParameter.Direction == ParameterDirection.InputOutput || dbParameter.Direction == ParameterDirection.Output) && (value is DateTime))
                 dbParameter.DbType = DbType.Date;
 
-            dbParameter.Value = dbParameter.DbType == DbType.String ? Convert.ToString(value) : System.Convert.ChangeType(value, value.GetType());
+            dbParameter.Value = value == null ? (object)DBNull.Value : dbParameter.DbType == DbType.String ? Convert.ToString(value) : System.Convert.ChangeType(value, value.GetType());
             return dbParameter;
         }
 
@@ -195,13 +195,13 @@ namespace LanmeNex.DBUtils
             DbParameter dbParameter = _dbProviderFactory.CreateParameter();
             dbParameter.Direction = parameterDirection;
             dbParameter.ParameterName = name;
-            dbParameter.DbType = ConvertFromSystemType(value.GetType());
+            dbParameter.DbType = ConvertFromSystemType(value == null ? null : value.GetType());
 
             //存储过程中的输出参数
             if ((dbParameter.Direction == ParameterDirection.InputOutput || dbParameter.Direction == ParameterDirection.Output) && (value is DateTime))
                 dbParameter.DbType = DbType.Date;
 
-            dbParameter.Value = dbParameter.DbType == DbType.String ? Convert.ToString(value) : System.Convert.ChangeType(value, value.GetType());
+            dbParameter.Value = value == null ? (object)DBNull.Value : dbParameter.DbType == DbType.String ? Convert.ToString(value) : System.Convert.ChangeType(value, value.GetType());
 
             return dbParameter;
         }
