@@ -45,10 +45,7 @@ namespace VelbeNix
         /// </summary>
         private void TimerElapsed(Object sender, ElapsedEventArgs e)
         {
-            if (flag)
-            {
-                Task.Factory.StartNew(DoWork);
-            }
+            Task.Factory.StartNew(DoWork);
         }
         private void TaskEnd(Task<string> task)
         {
