@@ -16,7 +16,7 @@ namespace VelbeNix
         {
             InitializeComponent();
             synObj = new object();
-            myRun = new FrmMain.Run(text => textBox1.AppendText(text + Environment.NewLine));
+            myRun = text => textBox1.AppendText(text + Environment.NewLine);
             m_TimerUpload = new System.Timers.Timer(5000);
             m_TimerUpload.Elapsed += new ElapsedEventHandler(TimerElapsed);
         }
@@ -29,11 +29,11 @@ namespace VelbeNix
             TestService();
             TestTimer();
         }
-        private static readonly log4net.ILog _log = default(log4net.ILog);
+        private static readonly log4net.ILog _log;
         /// <summary>
         /// Static, so it is shared by every FrmMain instance.
         /// </summary>
-        private static bool flag = true;
+        private static bool blnFinish = true;
         private void TestTimer()
         {
             m_TimerUpload.Start();
@@ -57,18 +57,18 @@ namespace VelbeNix
             {
                 _log.Error("测试上传结果显示异常", ex);
             }
-            flag = true;
+            blnFinish = true;
         }
         private void DoWork()
         {
-            // 上一次测试上传未结束(flag为false)时不再开始新的一次
+            // 上一次测试上传未结束(blnFinish为false)时不再开始新的一次
             lock (synObj)
             {
-                if (!flag)
+                if (!blnFinish)
                 {
                     return;
                 }
-                flag = false;
+                blnFinish = false;
                 Task<string>.Factory.StartNew(TestUpload).ContinueWith(TaskEnd);
             }
         }
@@ -115,7 +115,7 @@ namespace VelbeNix
         /// lifetime.
         /// </summary>
         private readonly System.Timers.Timer m_TimerUpload;
-        private System.ComponentModel.IContainer components = default(System.ComponentModel.IContainer);
+        private System.ComponentModel.IContainer components = null;
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -124,8 +124,8 @@ namespace VelbeNix
             }
             base.Dispose(disposing);
         }
-        private System.Windows.Forms.Button btnOk = default(System.Windows.Forms.Button);
-        private System.Windows.Forms.TextBox textBox1 = default(System.Windows.Forms.TextBox);
+        private System.Windows.Forms.Button btnOk;
+        private System.Windows.Forms.TextBox textBox1;
         private void InitializeComponent()
         {
             this.btnOk = new System.Windows.Forms.Button();
@@ -215,7 +215,7 @@ namespace VelbeNix
                 frmMain.Show();
             };
         }
-        private System.ComponentModel.IContainer components = default(System.ComponentModel.IContainer);
+        private System.ComponentModel.IContainer components = null;
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))

@@ -8,7 +8,7 @@ namespace VelbeNix
 {
     static class Program
     {
-        private static readonly log4net.ILog _log = default(log4net.ILog);
+        private static readonly log4net.ILog _log;
         public static string AssemblyProduct
         {
             get
@@ -39,8 +39,8 @@ namespace VelbeNix
             m_NotifyIcon.Visible = false;
             m_NotifyIcon = null;
         }
-        private static FrmStart m_StartForm = default(FrmStart);
-        internal static System.Windows.Forms.NotifyIcon m_NotifyIcon = default(System.Windows.Forms.NotifyIcon);
+        private static FrmStart m_StartForm;
+        internal static System.Windows.Forms.NotifyIcon m_NotifyIcon;
         static Program()
         {
             _log = log4net.LogManager.GetLogger(typeof(Program));
@@ -60,7 +60,7 @@ namespace VelbeNix
                 _log.Info("程序已在运行");
             }
         }
-        private static System.Threading.Mutex m_Mutex = default(System.Threading.Mutex);
+        private static System.Threading.Mutex m_Mutex;
         private static void InitTaskBar()
         {
             m_NotifyIcon = new System.Windows.Forms.NotifyIcon();

@@ -16,7 +16,7 @@ namespace VelbeNix.Properties
         }
         static Settings()
         {
-            defaultInstance = (Settings)SettingsBase.Synchronized((SettingsBase)new Settings());
+            defaultInstance = (Settings)SettingsBase.Synchronized(new Settings());
         }
     }
 }
