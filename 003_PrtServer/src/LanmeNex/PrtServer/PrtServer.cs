@@ -54,9 +54,10 @@ namespace LanmeNex.PrtServer
             string outVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
             // Bounds are in seconds, defaulting to 600 and 3600. Random.Next excludes the upper
-            // bound, so the defaults give 600 to 3599 s. If n is greater than y, Next throws.
-            int n = DataParse.ToSafeInt(m_Info.PrtInterval, 600);
-            int y = DataParse.ToSafeInt(m_Info.PrtIntervalEnd, 3600);
+            // bound, so the defaults give 600 to 3599 s. If intervalStart is greater than
+            // intervalEnd, Next throws.
+            int intervalStart = DataParse.ToSafeInt(m_Info.PrtInterval, 600);
+            int intervalEnd = DataParse.ToSafeInt(m_Info.PrtIntervalEnd, 3600);
 
             Random random = new Random();
 
@@ -69,7 +70,7 @@ namespace LanmeNex.PrtServer
                 m_TimerUpload.Interval = 10000;
             }
             else
-                m_TimerUpload.Interval = random.Next(n, y) * 1000;
+                m_TimerUpload.Interval = random.Next(intervalStart, intervalEnd) * 1000;
             
 
             m_TimerUpload.Elapsed += new ElapsedEventHandler(TimerElapsed);
@@ -89,12 +90,12 @@ namespace LanmeNex.PrtServer
                 blnFinish = false;
                 try
                 {       
-                    int n = DataParse.ToSafeInt(m_Info.PrtInterval, 600);
-                    int y = DataParse.ToSafeInt(m_Info.PrtIntervalEnd, 3600);
+                    int intervalStart = DataParse.ToSafeInt(m_Info.PrtInterval, 600);
+                    int intervalEnd = DataParse.ToSafeInt(m_Info.PrtIntervalEnd, 3600);
                     Random random = new Random();
                     // The next delay is chosen before uploading. It takes effect only when the
                     // timer restarts below.
-                    m_TimerUpload.Interval = random.Next(n, y) * 1000;
+                    m_TimerUpload.Interval = random.Next(intervalStart, intervalEnd) * 1000;
                     Log.Info("下次执行间隔：" + (m_TimerUpload.Interval / 1000) + "秒");
                     Log.Info("开始执行赤字发票上传");
                     
