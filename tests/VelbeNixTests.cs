@@ -17,19 +17,19 @@ namespace LanmeNex.Tests
             TestData.Seed(new[] { "91330100A" }, "91330100A,A001,100.00", "91330100A,A002,-50.00");
             Process uploadServer = TestData.StartUploadServer();
             FrmMain form = null;
+            ManualResetEvent shown = new ManualResetEvent(false);
             Thread ui = new Thread(() =>
             {
                 form = new FrmMain();
+                form.Shown += (sender, e) => shown.Set();
                 Application.Run(form);
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
             try
             {
-                while (form == null || !form.IsHandleCreated)
-                {
-                    Thread.Sleep(100);
-                }
+                // 窗体显示之后再点击，与用户的使用一致
+                Assert.IsTrue(shown.WaitOne(30000));
                 Button btnOk = (Button)typeof(FrmMain).GetField("btnOk", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 TextBox textBox1 = (TextBox)typeof(FrmMain).GetField("textBox1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 form.Invoke(new Action(btnOk.PerformClick));
